@@ -689,9 +689,9 @@ namespace Microsoft.SqlServer.NotificationServices.Rules.Web
                              { "=", SimpleOperator.Equal },
                              { ">", SimpleOperator.Greater },
                              { "<", SimpleOperator.Less },
-                             { ">=", SimpleOperator.GreateEqual },
-                             { "<=", SimpleOperator.LessEqual },
-                             { "LIKE", SimpleOperator.Match },
+                             { ">=", SimpleOperator.GreaterOrEqual },
+                             { "<=", SimpleOperator.LessOrEqual },
+                             { "LIKE", SimpleOperator.Like },
                              { "<>", SimpleOperator.NotEqual },
                          };
                     }
