@@ -46,7 +46,7 @@ namespace Tests
             return subscription.Controls.OfType<Button>().Single(b => b.Text == text);
         }
 
-        static string Output(Action action)
+        internal static string Output(Action action)
         {
             TextWriter console = Console.Out;
             StringWriter output = new StringWriter();
