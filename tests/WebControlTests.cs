@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Microsoft.SqlServer.Management.Nmo;
@@ -70,6 +71,15 @@ namespace Tests
             handlers[handlers.Keys.Single(k => k.StartsWith("AddRemoveCondition_"))](parent, EventArgs.Empty);
             Render();
             Assert.Equal(2, ColumnLists().Count);
+        }
+
+        [Fact]
+        public void AFailureWhileBuildingGoesOnUnmasked()
+        {
+            // Outside a page the control can't register its hidden field.
+            Task<ControlCollection> build = Task.Run(() => new SubscriptionConditionControl().Controls);
+            AggregateException failure = Assert.Throws<AggregateException>(() => build.Wait(TimeSpan.FromSeconds(10)));
+            Assert.IsType<NullReferenceException>(failure.InnerException);
         }
 
         [Fact]

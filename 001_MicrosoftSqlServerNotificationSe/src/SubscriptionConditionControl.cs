@@ -259,7 +259,7 @@ namespace Microsoft.SqlServer.NotificationServices.Rules.Web
                 }
 
                 // A preset subscriber cannot be edited.
-                if ( !string.IsNullOrEmpty( this.subscriber.Text ) )
+                if ( !string.IsNullOrEmpty( parent.SubscriberId ) )
                 {
                     this.subscriber.Enabled = false;
                 }
@@ -962,7 +962,7 @@ namespace Microsoft.SqlServer.NotificationServices.Rules.Web
 
         #region Methods
         /// <summary>
-        /// Exceptions are shown and then rethrown, so page error handling still sees them.
+        /// Exceptions are written to the trace and then rethrown, so page error handling still sees them.
         /// </summary>
         protected override void CreateChildControls()
         {
@@ -972,7 +972,7 @@ namespace Microsoft.SqlServer.NotificationServices.Rules.Web
             }
             catch ( Exception ex )
             {
-                System.Windows.Forms.MessageBox.Show( ex.ToString( ) );
+                System.Diagnostics.Trace.TraceError( ex.ToString( ) );
                 throw;
             }
         }

@@ -107,6 +107,7 @@ namespace RulesControls
             {
                 conditions.Remove(actor);
                 this.Controls.Remove(actor);
+                actor.Dispose();
                 LayoutConditions();
             }
             ResumeLayout();

@@ -62,6 +62,8 @@ namespace RulesControls
             operators.Location = new Point(left, ComponentMargin);
             left += OperatorChooserWidth + ComponentMargin;
             operators.Anchor = AnchorStyles.Top | AnchorStyles.Left;
+            // A list the user can only pick from, so an item is always selected.
+            operators.DropDownStyle = ComboBoxStyle.DropDownList;
 
             PopulateOperators();
             // Operators always has seven entries, so index 0 exists. It is whichever key

@@ -142,10 +142,12 @@ namespace RulesControls
             foreach (TextBox box in fieldValues)
             {
                 this.Controls.Remove(box);
+                box.Dispose();
             }
             foreach (Label label in fieldLabels)
             {
                 this.Controls.Remove(label);
+                label.Dispose();
             }
             fieldValues.Clear();
             fieldLabels.Clear();
@@ -212,6 +214,9 @@ namespace RulesControls
                     nsApplication = new NSApplication(nsInstance, ParentContext.Parent.Parent.Name);
                     subscriptionClassName = ParentContext.Parent.Name;
                     ruleName = ParentContext.Name;
+                    // The rows follow the names at once, so a failed lookup below leaves no rows
+                    // of the previous subscription class beside them.
+                    LayoutFields();
 
                     string schema = ParentContext.InputTypeSchema;
                     string tableName = ParentContext.InputTypeName;
