@@ -230,8 +230,10 @@ namespace RulesControls
                         input = server.Databases[databaseName].Views[tableName, schema];
                     }
                 }
-
-                LayoutFields();
+                else
+                {
+                    LayoutFields();
+                }
             }
             catch (Exception e)
             {
