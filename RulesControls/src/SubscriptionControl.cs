@@ -45,10 +45,10 @@ namespace RulesControls
             andCondition = new AndConditionControl();
             addSubscriber = new Button();
 
-            // All child widths derive from this width, and the minimum size stops it shrinking
-            // below them. At 683 the label is 333 wide, the ID box starts at 341 and is 133 wide,
-            // and the subscriber button starts at 483.
-            this.Size = new Size(683, 427);
+            // As wide as the criteria list at its smallest. All child widths derive from this width,
+            // and the minimum size stops it shrinking below them. At 683 the label is 333 wide, the
+            // ID box starts at 341 and is 133 wide, and the subscriber button starts at 483.
+            this.Size = new Size(AndConditionControl.MinimumWidth, 427);
             this.MinimumSize = this.Size;
 
 
