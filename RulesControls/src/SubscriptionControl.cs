@@ -203,6 +203,10 @@ namespace RulesControls
             // Get the input type and the application information
             try
             {
+                // The rows follow the context at once, so a failed lookup below leaves no rows of
+                // the previous subscription class beside the new names.
+                LayoutFields();
+
                 if (null != ParentContext)
                 {
                     // The server and names are read by walking up the context's parent chain.
@@ -214,9 +218,6 @@ namespace RulesControls
                     nsApplication = new NSApplication(nsInstance, ParentContext.Parent.Parent.Name);
                     subscriptionClassName = ParentContext.Parent.Name;
                     ruleName = ParentContext.Name;
-                    // The rows follow the names at once, so a failed lookup below leaves no rows
-                    // of the previous subscription class beside them.
-                    LayoutFields();
 
                     string schema = ParentContext.InputTypeSchema;
                     string tableName = ParentContext.InputTypeName;
@@ -229,10 +230,6 @@ namespace RulesControls
                     {
                         input = server.Databases[databaseName].Views[tableName, schema];
                     }
-                }
-                else
-                {
-                    LayoutFields();
                 }
             }
             catch (Exception e)
